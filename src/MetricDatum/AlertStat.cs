@@ -1,0 +1,12 @@
+namespace PrivoNia.MetricDatum
+{
+    /// <summary>
+    /// Alert notification status.
+    /// </summary>
+    public enum AlertStat
+    {
+        ShowAlways,
+        ShowNever,
+        ShowWhilePrinting
+    }
+}

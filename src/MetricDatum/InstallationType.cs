@@ -1,0 +1,8 @@
+namespace PrivoNia.MetricDatum
+{
+    public enum InstallationType
+    {
+        Driver,
+        Driverless
+    }
+}
