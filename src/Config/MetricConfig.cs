@@ -421,7 +421,7 @@ namespace PrivoNia.Config
                      NorvaLorTypeOfRegistryBase.HKeyCurrentUser);
             PrivoNiaModifyRegistry.CreateRegisterEntry(
                                AgreementKey,
-                               agreement,
+                               agreement.ToString(),
                                AppRegistryPath,
                                RegistryValueKind.String,
                                NorvaLorTypeOfRegistryBase.HKeyCurrentUser);

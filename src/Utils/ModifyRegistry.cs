@@ -173,7 +173,7 @@ namespace PrivoNia.Utils
                     RegistryKey keySoft = baseMachine.OpenSubKey(keyPath);
                     if (keySoft != null)
                     {
-                        returnValue = keySoft.GetValue(entryName.ToUpper(CultureInfo.InvariantCulture));
+                        returnValue = keySoft.GetValue(entryName);
                         TraceLog.Logger.Debug("PrivoNiaModifyRegistry.ReadRegisterEntry: This reg key " + keyPath + "  has been FOUND.");
                     }
                     else
