@@ -285,6 +285,7 @@ namespace PrivoNia
             {
                 this.metricService.MetricStream.Flush();
                 this.metricService.MetricStream.Close();
+                this.metricService.MetricStream = null;
             }
         }
 
@@ -413,6 +414,7 @@ namespace PrivoNia
                 {
                     this.metricService.MetricStream.Flush();
                     this.metricService.MetricStream.Close();
+                    this.metricService.MetricStream = null;
                 }
             }
         }

@@ -167,6 +167,7 @@ namespace PrivoNia
                     timer.BeginInit();
                     timer.Interval = (int)ts.Laps.TotalMilliseconds;
                     timer.EndInit();
+                    timer.Start();
                 }
             }
             else

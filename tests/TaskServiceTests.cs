@@ -1,0 +1,53 @@
+namespace PrivoNia.Tests
+{
+    using System;
+    using System.Threading;
+    using Xunit;
+
+    public class TaskServiceTests
+    {
+        [Fact]
+        public void StartedTaskRunsEachPeriodUntilStopped()
+        {
+            TaskService tasks = TaskService.Instance;
+            int runs = 0;
+            Assert.True(tasks.AddTask("count", () => Interlocked.Increment(ref runs), TimeSpan.FromHours(1)));
+            Assert.False(tasks.AddTask("count", () => { }, TimeSpan.FromMilliseconds(50)));
+
+            Assert.True(tasks.Start("count"));
+            Thread.Sleep(300);
+            Assert.Equal(0, runs);
+            Assert.True(tasks.Edit("count", TimeSpan.FromMilliseconds(50)));
+            Thread.Sleep(500);
+            tasks.StopAll();
+            int stoppedAt = runs;
+            Assert.InRange(stoppedAt, 2, 20);
+            Thread.Sleep(300);
+            Assert.Equal(stoppedAt, runs);
+
+            tasks.StartAll();
+            Thread.Sleep(300);
+            Assert.True(runs > stoppedAt);
+            Assert.True(tasks.Stop("count"));
+            Assert.True(tasks.Delete("count"));
+            Assert.False(tasks.Start("count"));
+            Assert.False(tasks.Edit("count", TimeSpan.FromSeconds(1)));
+            Assert.False(tasks.Stop("count"));
+            Assert.False(tasks.Delete("count"));
+        }
+
+        [Fact]
+        public void DeleteAllRemovesEveryTask()
+        {
+            TaskService tasks = TaskService.Instance;
+            tasks.AddTask("first", () => { }, TimeSpan.FromSeconds(1));
+            tasks.AddTask("second", () => { }, TimeSpan.FromSeconds(1));
+            tasks.StartAll();
+
+            tasks.DeleteAll();
+
+            Assert.False(tasks.Start("first"));
+            Assert.False(tasks.Start("second"));
+        }
+    }
+}
