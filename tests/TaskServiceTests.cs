@@ -20,6 +20,7 @@ namespace PrivoNia.Tests
             Assert.True(tasks.Edit("count", TimeSpan.FromMilliseconds(50)));
             Thread.Sleep(500);
             tasks.StopAll();
+            Thread.Sleep(100);
             int stoppedAt = runs;
             Assert.InRange(stoppedAt, 2, 20);
             Thread.Sleep(300);
