@@ -51,10 +51,7 @@ namespace PrivoNia.Tests
         public void AgreementIsAcceptedOnlyWhenPdsa()
         {
             PrivoNiaModifyRegistry.CreateKeyRegister("IXVEVO DesignJet Utility", @"Software\IXVEVO", NorvaLorTypeOfRegistryBase.HKeyCurrentUser);
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(AppKey, true))
-            {
-                key.DeleteValue("Agreement", false);
-            }
+            ClearAgreement();
 
             try
             {
@@ -68,10 +65,15 @@ namespace PrivoNia.Tests
             }
             finally
             {
-                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(AppKey, true))
-                {
-                    key.DeleteValue("Agreement", false);
-                }
+                ClearAgreement();
+            }
+        }
+
+        private static void ClearAgreement()
+        {
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(AppKey, true))
+            {
+                key.DeleteValue("Agreement", false);
             }
         }
     }
