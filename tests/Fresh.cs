@@ -89,6 +89,29 @@ namespace PrivoNia.Tests
         {
             return XDocument.Load((string)path).Root;
         }
+
+        /// <summary>
+        /// Waits up to 30 s for the end of an upload tick: the service has opened a file other than
+        /// the one given and written its start time there, which the tick does last.
+        /// </summary>
+        public static bool WaitForNewFile(MetricService service, string opened)
+        {
+            for (int i = 0; i < 300; i++, System.Threading.Thread.Sleep(100))
+            {
+                try
+                {
+                    if (service.FilePath != opened && Load(service.FilePath).Element("StartupTime").Value != "0001-01-01T00:00:00")
+                    {
+                        return true;
+                    }
+                }
+                catch (Exception ex) when (ex is IOException || ex is System.Xml.XmlException)
+                {
+                }
+            }
+
+            return false;
+        }
     }
 
     /// <summary>

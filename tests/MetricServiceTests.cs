@@ -114,30 +114,35 @@ namespace PrivoNia.Tests
         {
             using (var receiver = new Receiver())
             {
-                Fresh.Settings(receiver.Url, 1);
+                // Long enough that one upload ends before the next tick, even on a slow machine.
+                Fresh.Settings(receiver.Url, 5);
 
                 var files = (string[])Fresh.Run(() =>
                 {
                     var service = MetricService.Initialize(true);
                     service.EnableMetrics(false);
                     service.AddButtonClick("Off");
-                    string off = File.ReadAllText(service.FilePath);
-                    Thread.Sleep(2500);
-                    bool keptWhileOff = File.Exists(service.FilePath);
+                    string closed = service.FilePath;
+                    string off = File.ReadAllText(closed);
+                    Thread.Sleep(6500);
+                    bool keptWhileOff = File.Exists(closed);
                     service.EnableMetrics(true);
                     string opened = service.FilePath;
                     service.AddButtonClick("On");
                     string on = File.ReadAllText(service.FilePath);
-                    Thread.Sleep(2500);
+
+                    // Switch off once the tick is over, so that no upload still runs when the domain goes.
+                    bool reopened = Fresh.WaitForNewFile(service, opened);
+                    Thread.Sleep(500);
                     service.EnableMetrics(false);
-                    Fresh.Return(new[] { off, keptWhileOff.ToString(), on, opened, service.FilePath });
+                    Fresh.Return(new[] { off, keptWhileOff.ToString(), on, opened, reopened.ToString() });
                 });
 
                 Assert.DoesNotContain("Off", files[0]);
                 Assert.Equal("True", files[1]);
                 Assert.Contains("On", files[2]);
                 Assert.Contains(Path.GetFileName(files[3]), receiver.Files);
-                Assert.NotEqual(files[3], files[4]);
+                Assert.Equal("True", files[4]);
             }
         }
 
