@@ -1,6 +1,9 @@
 namespace PrivoNia.Tests
 {
+    using System;
     using System.IO;
+    using System.Linq;
+    using System.Threading;
     using System.Xml.Linq;
     using Microsoft.Win32;
     using PrivoNia.Config;
@@ -45,6 +48,47 @@ namespace PrivoNia.Tests
                 Assert.Equal(before.Element("Uuid").Value, rebuilt.Element("Uuid").Value);
                 Assert.Equal("604800", rebuilt.Element("Looping").Value);
             }
+        }
+
+        [Fact]
+        public void ConcurrentFirstReadsShareOneLoadedConfigAndAFailedLoadIsRetried()
+        {
+            Fresh.Settings(Fresh.NoServer);
+
+            var shared = (string[])Fresh.Run(() =>
+            {
+                var start = new Barrier(4);
+                var configs = new MetricConfig[4];
+                var readers = Enumerable.Range(0, 4).Select(i => new Thread(() => { start.SignalAndWait(); configs[i] = MetricConfig.Instance; })).ToList();
+                readers.ForEach(t => t.Start());
+                readers.ForEach(t => t.Join());
+                Fresh.Return(new[] { configs.Distinct().Count().ToString(), configs[0].MetricsPath });
+            });
+
+            Assert.Equal("1", shared[0]);
+            Assert.NotNull(shared[1]);
+
+            // The settings folder is missing at the first read, then the containing program creates it.
+            Directory.Delete(Fresh.Folder, true);
+            var retried = (bool[])Fresh.Run(() =>
+            {
+                bool failed = false;
+                try
+                {
+                    failed = MetricConfig.Instance == null;
+                }
+                catch (IOException)
+                {
+                    failed = true;
+                }
+
+                Directory.CreateDirectory(Fresh.Folder);
+                var second = new Thread(() => MetricConfig.Instance.ToString());
+                second.Start();
+                Fresh.Return(new[] { failed, second.Join(TimeSpan.FromSeconds(10)), File.Exists(Fresh.SettingsFile) });
+            });
+
+            Assert.Equal(new[] { true, true, true }, retried);
         }
 
         [Fact]

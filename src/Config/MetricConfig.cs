@@ -181,6 +181,12 @@ namespace PrivoNia.Config
         private static MetricConfig instance;
 
         /// <summary>
+        /// Lets only one thread at a time create the shared object.
+        /// </summary>
+        [XmlIgnore]
+        private static readonly object instanceLock = new object();
+
+        /// <summary>
         /// Application data folder of the current user.
         /// </summary>
         [XmlIgnore]
@@ -222,24 +228,30 @@ namespace PrivoNia.Config
             if (!semaphore)
             {
                 semaphore = true;
-                // The settings file sits under the user's application data folder plus the fixed
-                // sub folder.
-                string xmlFile = appFolder + SubAppFolder + ConfigFile;
-                if (File.Exists(xmlFile))
+                try
                 {
-                    this.Read(xmlFile);
+                    // The settings file sits under the user's application data folder plus the fixed
+                    // sub folder.
+                    string xmlFile = appFolder + SubAppFolder + ConfigFile;
+                    if (File.Exists(xmlFile))
+                    {
+                        this.Read(xmlFile);
+                    }
+                    else
+                    {
+                        // Initialize must run before Save so the new file gets the identifiers and
+                        // defaults rather than empty values. Save throws IOException if the file
+                        // cannot be written.
+                        this.Initialize();
+                        this.Save(xmlFile);
+                    }
                 }
-                else
+                finally
                 {
-                    // Initialize must run before Save so the new file gets the identifiers and
-                    // defaults rather than empty values. Save throws IOException if the file
-                    // cannot be written.
-                    this.Initialize();
-                    this.Save(xmlFile);
+                    // Lowering the flag after the file work ends, also when it throws, is what lets
+                    // Instance stop waiting and a later read try again.
+                    semaphore = false;
                 }
-
-                // Lowering the flag after the file work ends is what lets Instance stop waiting.
-                semaphore = false;
             }
         }
 
@@ -353,9 +365,13 @@ namespace PrivoNia.Config
                     System.Threading.Thread.Sleep(10);
                 }
 
-                // The object is created on first use only. Later reads return the same object, so
-                // changes made to the settings file afterwards are not picked up by it.
-                instance = instance == null ? new MetricConfig() : instance;
+                // The object is created on first use only, by one thread while the others wait. Later
+                // reads return the same object, so changes made to the settings file afterwards are
+                // not picked up by it.
+                lock (instanceLock)
+                {
+                    instance = instance == null ? new MetricConfig() : instance;
+                }
 
                 return instance;
             }
@@ -482,16 +498,18 @@ namespace PrivoNia.Config
             try
             {
                 // FileMode.Create truncates an existing file, so every save replaces the whole
-                // settings file.
-                var writer = new FileStream(path, FileMode.Create, FileAccess.Write);
+                // settings file. The stream is closed also when serializing throws.
+                using (var writer = new FileStream(path, FileMode.Create, FileAccess.Write))
+                {
                 #pragma warning disable 618, 56092
-                XmlSerializer mySerializer = new XmlSerializer(typeof(MetricConfigInfo));
-                // Serializes this MetricConfig as the derived type allowed by XmlInclude. Only
-                // public read-write properties go into the file, so the read-only IsDebugMode is
-                // left out.
-                mySerializer.Serialize(writer, this);
+                    XmlSerializer mySerializer = new XmlSerializer(typeof(MetricConfigInfo));
+                    // Serializes this MetricConfig as the derived type allowed by XmlInclude. Only
+                    // public read-write properties go into the file, so the read-only IsDebugMode is
+                    // left out.
+                    mySerializer.Serialize(writer, this);
                 #pragma warning restore 618, 56092
-                writer.Close();
+                    writer.Close();
+                }
             }
             catch (Exception exception)
             {
