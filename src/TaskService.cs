@@ -234,7 +234,14 @@ namespace PrivoNia
         /// <param name="action">task</param>
         private async void Tick(Action action)
         {
-            await Task.Run(() => action());
+            try
+            {
+                await Task.Run(() => action());
+            }
+            catch (Exception ex)
+            {
+                PrivoNia.Logger.TraceLog.Logger.Error("TaskService - Tick: the task failed.", ex);
+            }
         }
     }
 }

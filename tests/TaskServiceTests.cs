@@ -2,6 +2,9 @@ namespace PrivoNia.Tests
 {
     using System;
     using System.Threading;
+    using log4net.Appender;
+    using log4net.Config;
+    using log4net.Core;
     using Xunit;
 
     public class TaskServiceTests
@@ -35,6 +38,23 @@ namespace PrivoNia.Tests
             Assert.False(tasks.Edit("count", TimeSpan.FromSeconds(1)));
             Assert.False(tasks.Stop("count"));
             Assert.False(tasks.Delete("count"));
+        }
+
+        [Fact]
+        public void TaskThatThrowsIsLoggedAndRunsAgain()
+        {
+            var memory = new MemoryAppender();
+            BasicConfigurator.Configure(memory);
+            TaskService tasks = TaskService.Instance;
+            int runs = 0;
+            tasks.AddTask("throws", () => { Interlocked.Increment(ref runs); throw new InvalidOperationException(); }, TimeSpan.FromMilliseconds(50));
+
+            tasks.Start("throws");
+            Thread.Sleep(500);
+            tasks.Delete("throws");
+
+            Assert.InRange(runs, 2, 20);
+            Assert.Contains(memory.GetEvents(), e => e.Level == Level.Error && e.ExceptionObject is InvalidOperationException);
         }
 
         [Fact]
