@@ -15,10 +15,10 @@ namespace PrivoNia.Tests
         {
             var memory = new MemoryAppender();
             BasicConfigurator.Configure(memory);
+            string message = null;
             using (var log = new TraceLog())
             {
                 object sender = null;
-                string message = null;
                 log.MessageAdded += (s, e) => { sender = s; message = e.Message; };
 
                 Trace.WriteLine("traced");
@@ -28,6 +28,9 @@ namespace PrivoNia.Tests
                 Assert.Same(log, sender);
                 Assert.Equal("traced", message);
             }
+
+            Trace.WriteLine("after dispose");
+            Assert.Equal("traced", message);
 
             var events = memory.GetEvents().Where(e => e.LoggerName == "NMetrics").ToList();
             Assert.Equal(new[] { "written", "line" }, events.Select(e => e.RenderedMessage));

@@ -143,6 +143,7 @@ namespace PrivoNia.Logger
                 {
                     if (this.traceListener != null)
                     {
+                        Trace.Listeners.Remove(this.traceListener);
                         this.traceListener.Dispose();
                     }
                 }
