@@ -44,6 +44,7 @@ namespace PrivoNia.Utils
                     RegistryKey keySoft = baseMachine.OpenSubKey(keyPath);
                     if (keySoft != null)
                     {
+                        keySoft.Dispose();
                         returnValue = true;
                         TraceLog.Logger.Info("PrivoNiaModifyRegistry.ReadKeyRegister: This reg key " + keyPath + "  Exist.");
                     }
@@ -127,6 +128,7 @@ namespace PrivoNia.Utils
                     if (keySoft != null)
                     {
                         object v1 = keySoft.GetValue(entryName);
+                        keySoft.Dispose();
                         if (v1 != null)
                         {
                             TraceLog.Logger.Debug("PrivoNiaModifyRegistry.existRegisterEntry: This reg key entry " + keyPath + "  has been FOUND.");
@@ -174,6 +176,7 @@ namespace PrivoNia.Utils
                     if (keySoft != null)
                     {
                         returnValue = keySoft.GetValue(entryName);
+                        keySoft.Dispose();
                         TraceLog.Logger.Debug("PrivoNiaModifyRegistry.ReadRegisterEntry: This reg key " + keyPath + "  has been FOUND.");
                     }
                     else
@@ -224,8 +227,10 @@ namespace PrivoNia.Utils
                     if (keySoft != null)
                     {
                         RegistryKey k = keySoft.CreateSubKey(keyName);
+                        keySoft.Dispose();
                         if (k != null)
                         {
+                            k.Dispose();
                             returnValue = true;
                             TraceLog.Logger.Debug("PrivoNiaModifyRegistry.CreateKeyRegister: This reg key " + keyPath + "\\" + keyName + "  has been created.");
                         }
@@ -278,7 +283,9 @@ namespace PrivoNia.Utils
                             keySoft.SetValue(entryName, entryValue, valueType);
                         }
 
-                        if (ReadRegisterEntry(entryName, keyPath, baseKey, RegistryView.Registry32) != null && ReadRegisterEntry(entryName, keyPath, baseKey, RegistryView.Registry32).Equals(entryValue))
+                        keySoft.Dispose();
+
+                        if (ReadRegisterEntry(entryName, keyPath, baseKey, RegistryView.Default) != null && ReadRegisterEntry(entryName, keyPath, baseKey, RegistryView.Default).Equals(entryValue))
                         {
                             returnValue = true;
                         }
@@ -320,6 +327,7 @@ namespace PrivoNia.Utils
                     if (keySoft != null)
                     {
                         returnValue = keySoft.ValueCount;
+                        keySoft.Dispose();
                     }
                 }
                 catch (Exception ex)
@@ -350,6 +358,7 @@ namespace PrivoNia.Utils
                     if (keySoft != null)
                     {
                         returnValue = keySoft.SubKeyCount;
+                        keySoft.Dispose();
                     }
                 }
                 catch (Exception ex)
@@ -377,7 +386,7 @@ namespace PrivoNia.Utils
             {
                 string path = keyPath + "\\" + keyName;
 
-                if (ExistKeyRegister(path, RegistryView.Registry32, baseKey))
+                if (ExistKeyRegister(path, RegistryView.Default, baseKey))
                 {
                     try
                     {
@@ -385,6 +394,7 @@ namespace PrivoNia.Utils
                         if (keySoft != null)
                         {
                             keySoft.DeleteSubKey(keyName);
+                            keySoft.Dispose();
                             returnValue = true;
                         }
                     }
@@ -422,7 +432,7 @@ namespace PrivoNia.Utils
             {
                 string path = keyPath + "\\" + keyName;
 
-                if (ExistKeyRegister(path, RegistryView.Registry32, baseKey))
+                if (ExistKeyRegister(path, RegistryView.Default, baseKey))
                 {
                     try
                     {
@@ -430,6 +440,7 @@ namespace PrivoNia.Utils
                         if (keySoft != null)
                         {
                             keySoft.DeleteSubKeyTree(keyName);
+                            keySoft.Dispose();
                             returnValue = true;
                         }
                     }
