@@ -190,7 +190,7 @@ namespace PrivoNia
                     if (metricConfig.IsDebugMode)
                     {
                         PrivoNia.Logger.TraceLog.Logger.Info("MetricService - MetricUploaded: Debug mode is enable. Saving persitant copy...");
-                        File.Copy(System.IO.Path.Combine(metricConfig.MetricsPath, e.FileName), System.IO.Path.Combine(metricConfig.MetricsDebugPath, e.FileName));
+                        File.Copy(System.IO.Path.Combine(metricConfig.MetricsPath, e.FileName), System.IO.Path.Combine(metricConfig.MetricsDebugPath, e.FileName), true);
                     }
                     File.Delete(System.IO.Path.Combine(metricConfig.MetricsPath, e.FileName));
                 }
@@ -410,6 +410,7 @@ namespace PrivoNia
         {
             if (disposing)
             {
+                this.taskService.Stop("UploadMetricsTask");
                 if (metricService != null && metricService.MetricStream != null)
                 {
                     this.metricService.MetricStream.Flush();
