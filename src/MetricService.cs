@@ -36,9 +36,9 @@ namespace PrivoNia
         private String path;
 
         /// <summary>
-        /// Metric Service for Metric Writing
+        /// Writer of the metric data to the current metric file
         /// </summary>
-        private IMetric metricService;
+        private IMetric metricWriter;
 
         /// <summary>
         /// Metric Data
@@ -205,14 +205,14 @@ namespace PrivoNia
         /// </summary>
         private void CreateMetricWriter()
         {
-            DateTime StartupTime = this.metricData != null ? this.metricData.StartupTime : DateTime.Now;
+            DateTime startupTime = this.metricData != null ? this.metricData.StartupTime : DateTime.Now;
             this.metricData = new MetricData();
-            this.metricService = new Metric(this.metricData) { IsEnabled = true };
+            this.metricWriter = new Metric(this.metricData) { IsEnabled = true };
 
             this.path = this.metricConfig.GenerateFileName();
-            this.metricService.MetricStream = new FileStream(this.path, FileMode.Create);
+            this.metricWriter.MetricStream = new FileStream(this.path, FileMode.Create);
 
-            string testBitness = Environment.Is64BitOperatingSystem ? "x64" : "x86";
+            string osBitness = Environment.Is64BitOperatingSystem ? "x64" : "x86";
             string executingBitness = Environment.Is64BitProcess ? "x64" : "x86";
             this.pcId = this.metricConfig.PcId;
 
@@ -220,14 +220,14 @@ namespace PrivoNia
             if (Assembly.GetEntryAssembly() != null)
             {
                 FileVersionInfo info = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location);
-                this.metricData.SetSystemInfo("false", testBitness, info.ProductName, executingBitness, info.ProductVersion, this.pcId, this.uuid);
+                this.metricData.SetSystemInfo("false", osBitness, info.ProductName, executingBitness, info.ProductVersion, this.pcId, this.uuid);
             }
             else
             {
-                this.metricData.SetSystemInfo("true", testBitness, "No Application", executingBitness, "0.0", this.pcId, this.uuid);
+                this.metricData.SetSystemInfo("true", osBitness, "No Application", executingBitness, "0.0", this.pcId, this.uuid);
             }
 
-            this.metricData.SetStartupTime(StartupTime);
+            this.metricData.SetStartupTime(startupTime);
         }
 
         /// <summary>
@@ -247,11 +247,11 @@ namespace PrivoNia
         /// <param name="enable">Enable metrics</param>
         public void EnableMetrics(bool enable)
         {
-            if (this.metricService != null)
+            if (this.metricWriter != null)
             {
-                if (this.metricService.IsEnabled != enable)
+                if (this.metricWriter.IsEnabled != enable)
                 {
-                    this.metricService.IsEnabled = enable;
+                    this.metricWriter.IsEnabled = enable;
                     if (enable)
                     {
                         this.CreateMetricsDir();
@@ -281,11 +281,11 @@ namespace PrivoNia
         /// </summary>
         public void CloseMetricWriter()
         {
-            if (this.metricService != null && this.metricService.MetricStream != null)
+            if (this.metricWriter != null && this.metricWriter.MetricStream != null)
             {
-                this.metricService.MetricStream.Flush();
-                this.metricService.MetricStream.Close();
-                this.metricService.MetricStream = null;
+                this.metricWriter.MetricStream.Flush();
+                this.metricWriter.MetricStream.Close();
+                this.metricWriter.MetricStream = null;
             }
         }
 
@@ -303,7 +303,7 @@ namespace PrivoNia
                 return;
             }
 
-            if (this.metricData != null && this.metricService.IsEnabled)
+            if (this.metricData != null && this.metricWriter.IsEnabled)
             {
                 this.metricData.ButtonClick(name, source, target, numberOfClicks, printerId);
             }
@@ -324,7 +324,7 @@ namespace PrivoNia
                 return;
             }
 
-            if (this.metricData != null && this.metricService.IsEnabled)
+            if (this.metricData != null && this.metricWriter.IsEnabled)
             {
                 this.metricData.AddDevice(new MetricDatum.Device
                 {
@@ -353,7 +353,7 @@ namespace PrivoNia
         /// </summary>
         public void SetCloseTime()
         {
-            if (this.metricData != null && this.metricService.IsEnabled)
+            if (this.metricData != null && this.metricWriter.IsEnabled)
             {
                 this.metricData.SetCloseTime();
             }
@@ -365,7 +365,7 @@ namespace PrivoNia
         /// <param name="culture">culture info</param>
         public void SetCultureInfo(CultureInfo culture)
         {
-            if (this.metricData != null && this.metricService.IsEnabled)
+            if (this.metricData != null && this.metricWriter.IsEnabled)
             {
                 this.metricData.SetCultureInfo(culture);
             }
@@ -377,7 +377,7 @@ namespace PrivoNia
         /// <param name="shutdown">shutdown cause</param>
         public void ShutdownCause(String shutdown)
         {
-            if (this.metricData != null && this.metricService.IsEnabled)
+            if (this.metricData != null && this.metricWriter.IsEnabled)
             {
                 this.metricData.ShutdownCause(shutdown);
             }
@@ -391,7 +391,7 @@ namespace PrivoNia
         /// <param name="updateFrequency">updateFrequency</param>
         public void SetProactiveSupportSettings(bool active, string diagnosticFrequency, string updateFrequency)
         {
-            if (this.metricData != null && this.metricService.IsEnabled)
+            if (this.metricData != null && this.metricWriter.IsEnabled)
             {
                 this.metricData.SetProactiveSupportSettings(active, diagnosticFrequency, updateFrequency);
             }
@@ -411,11 +411,11 @@ namespace PrivoNia
             if (disposing)
             {
                 this.taskService.Stop("UploadMetricsTask");
-                if (metricService != null && metricService.MetricStream != null)
+                if (metricWriter != null && metricWriter.MetricStream != null)
                 {
-                    this.metricService.MetricStream.Flush();
-                    this.metricService.MetricStream.Close();
-                    this.metricService.MetricStream = null;
+                    this.metricWriter.MetricStream.Flush();
+                    this.metricWriter.MetricStream.Close();
+                    this.metricWriter.MetricStream = null;
                 }
             }
         }
