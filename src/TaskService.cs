@@ -22,9 +22,9 @@ namespace PrivoNia
         private ICollection<ActionTimeSpan> _tasks { get; set; }
 
         /// <summary>
-        /// Gets or sets Timer and function to execute
+        /// Gets or sets the timers of the started tasks, by task id
         /// </summary>
-        private Dictionary<string, System.Timers.Timer> _timer { get; set; }
+        private Dictionary<string, System.Timers.Timer> _timers { get; set; }
 
         /// <summary>
         /// TaskService Instance
@@ -44,7 +44,7 @@ namespace PrivoNia
         private TaskService()
         {
             this._tasks = new List<ActionTimeSpan>();
-            this._timer = new Dictionary<string, System.Timers.Timer>();
+            this._timers = new Dictionary<string, System.Timers.Timer>();
         }
 
         /// <summary>
@@ -56,8 +56,7 @@ namespace PrivoNia
         /// <returns>if was correct added</returns>
         public bool AddTask(string id, Action action, TimeSpan time)
         {
-            ActionTimeSpan current = null;
-            current = this._tasks.FirstOrDefault(t => t.Id == id);
+            ActionTimeSpan current = this._tasks.FirstOrDefault(t => t.Id == id);
 
             if (current == null)
             {
@@ -105,7 +104,7 @@ namespace PrivoNia
             this.StopAll();
 
             this._tasks.Clear();
-            this._timer.Clear();
+            this._timers.Clear();
         }
 
         /// <summary>
@@ -116,28 +115,27 @@ namespace PrivoNia
         {
             this.Stop(id);
 
-            ActionTimeSpan ts = null;
-            ts = this._tasks.FirstOrDefault(t => t.Id == id);
+            ActionTimeSpan ts = this._tasks.FirstOrDefault(t => t.Id == id);
 
             if (ts != null)
             {
-                if (!this._timer.ContainsKey(id))
+                if (!this._timers.ContainsKey(id))
                 {
                     System.Timers.Timer myTimer = new System.Timers.Timer();
                     myTimer.BeginInit();
                     myTimer.Interval = (int)ts.Laps.TotalMilliseconds;
-                    myTimer.Elapsed += (object e, ElapsedEventArgs a) => this.Tick(ts.ActionToExecute);
+                    myTimer.Elapsed += (object sender, ElapsedEventArgs args) => this.Tick(ts.ActionToExecute);
                     myTimer.EndInit();
 
                     myTimer.Start();
 
-                    this._timer.Add(ts.Id, myTimer);
+                    this._timers.Add(ts.Id, myTimer);
                 }
                 else
                 {
                     this.Edit(id, ts.Laps);
 
-                    var timer = this._timer.First(t => t.Key == ts.Id).Value;
+                    var timer = this._timers.First(t => t.Key == ts.Id).Value;
                     timer.Start();
                 }
             }
@@ -155,15 +153,14 @@ namespace PrivoNia
         /// <param name="timespan">timespan</param>
         public bool Edit(string id, TimeSpan timespan)
         {
-            ActionTimeSpan ts = null;
-            ts = this._tasks.FirstOrDefault(t => t.Id == id);
+            ActionTimeSpan ts = this._tasks.FirstOrDefault(t => t.Id == id);
             if (ts != null)
             {
                 ts.Laps = timespan;
 
-                if (this._timer.ContainsKey(id))
+                if (this._timers.ContainsKey(id))
                 {
-                    var timer = this._timer.First(t => t.Key == ts.Id).Value;
+                    var timer = this._timers.First(t => t.Key == ts.Id).Value;
                     timer.BeginInit();
                     timer.Interval = (int)ts.Laps.TotalMilliseconds;
                     timer.EndInit();
@@ -183,17 +180,16 @@ namespace PrivoNia
         /// <param name="id">identifier</param>
         public bool Stop(string id)
         {
-            ActionTimeSpan ts = null;
-            ts = _tasks.FirstOrDefault(t => t.Id == id);
+            ActionTimeSpan ts = _tasks.FirstOrDefault(t => t.Id == id);
 
             if (ts != null)
             {
-                if (this._timer.ContainsKey(id))
+                if (this._timers.ContainsKey(id))
                 {
-                    var timer = this._timer.First(t => t.Key == ts.Id).Value;
+                    var timer = this._timers.First(t => t.Key == ts.Id).Value;
                     timer.Stop();
                     timer.Close();
-                    this._timer.Remove(id);
+                    this._timers.Remove(id);
                 }
             }
             else
@@ -209,15 +205,14 @@ namespace PrivoNia
         /// <param name="id">identifier</param>
         public bool Delete(string id)
         {
-            ActionTimeSpan ts = null;
-            ts = this._tasks.FirstOrDefault(t => t.Id == id);
+            ActionTimeSpan ts = this._tasks.FirstOrDefault(t => t.Id == id);
             Stop(id);
 
             if (ts != null)
             {
-                if (this._timer.ContainsKey(id))
+                if (this._timers.ContainsKey(id))
                 {
-                    _timer.Remove(id);
+                    _timers.Remove(id);
                 }
                 _tasks.Remove(ts);
             }
