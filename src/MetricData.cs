@@ -106,8 +106,8 @@ namespace PrivoNia
             }
             else if (actionList.Count() == 1)
             {
-                var pUButton = actionList.Single();
-                pUButton.Click(numberOfClicks);
+                var button = actionList.Single();
+                button.Click(numberOfClicks);
 
                 Logger.TraceLog.Logger.Info("Button click added (" + name + ") to general actions.");
             }

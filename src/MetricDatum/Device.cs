@@ -69,8 +69,8 @@ namespace PrivoNia.MetricDatum
             }
             else if (actionList.Count() == 1)
             {
-                var pUButton = actionList.Single();
-                pUButton.Click(numberOfClicks);
+                var button = actionList.Single();
+                button.Click(numberOfClicks);
             }
 
             Logger.Info("Button click added (" + name + ") to device (" + Id + ")");
