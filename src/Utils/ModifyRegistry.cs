@@ -127,9 +127,9 @@ namespace PrivoNia.Utils
                     RegistryKey keySoft = keyResult.OpenSubKey(keyPath);
                     if (keySoft != null)
                     {
-                        object v1 = keySoft.GetValue(entryName);
+                        object value = keySoft.GetValue(entryName);
                         keySoft.Dispose();
-                        if (v1 != null)
+                        if (value != null)
                         {
                             TraceLog.Logger.Debug("PrivoNiaModifyRegistry.existRegisterEntry: This reg key entry " + keyPath + "  has been FOUND.");
                             returnValue = true;
