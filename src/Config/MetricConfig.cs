@@ -143,16 +143,16 @@ namespace PrivoNia.Config
         private const string RegistryPath = @"Software\IXVEVO";
 
         /// <summary>
-        /// Regystry Key.
+        /// Name of the application key.
         /// </summary>
         [XmlIgnore]
-        private const string RegystryKey = "IXVEVO DesignJet Utility";
+        private const string AppRegistryKey = "IXVEVO DesignJet Utility";
 
         /// <summary>
         /// Registry path of the application key.
         /// </summary>
         [XmlIgnore]
-        private const string AppRegistryPath = RegistryPath + @"\" + RegystryKey;
+        private const string AppRegistryPath = RegistryPath + @"\" + AppRegistryKey;
 
         /// <summary>
         /// Uunique Id of the PC
@@ -171,7 +171,7 @@ namespace PrivoNia.Config
         /// on it, and the constructor skips all file work when it finds it already raised.
         /// </summary>
         [XmlIgnore]
-        private static bool semaphore = false;
+        private static bool loading = false;
 
         /// <summary>
         /// The single shared object handed out by Instance; it stays null until the first read of
@@ -225,9 +225,9 @@ namespace PrivoNia.Config
         {
             // If the flag is already raised, the instance keeps default property values and no
             // file is read or written.
-            if (!semaphore)
+            if (!loading)
             {
-                semaphore = true;
+                loading = true;
                 try
                 {
                     // The settings file sits under the user's application data folder plus the fixed
@@ -250,7 +250,7 @@ namespace PrivoNia.Config
                 {
                     // Lowering the flag after the file work ends, also when it throws, is what lets
                     // Instance stop waiting and a later read try again.
-                    semaphore = false;
+                    loading = false;
                 }
             }
         }
@@ -323,7 +323,7 @@ namespace PrivoNia.Config
             {
                 this.Uuid = Guid.NewGuid().ToString();
                 PrivoNiaModifyRegistry.CreateKeyRegister(
-                         RegystryKey,
+                         AppRegistryKey,
                          RegistryPath,
                          NorvaLorTypeOfRegistryBase.HKeyCurrentUser);
 
@@ -360,7 +360,7 @@ namespace PrivoNia.Config
             {
                 // Waits, checking every 10 milliseconds, while the flag shows the constructor is
                 // loading or creating the settings file.
-                while (semaphore)
+                while (loading)
                 {
                     System.Threading.Thread.Sleep(10);
                 }
@@ -430,14 +430,13 @@ namespace PrivoNia.Config
         {
             // Always stores Pdsa, the value CheckAgreementRegistryKey requires. The key is created
             // before the value is written into it.
-            AgreementType agreement = AgreementType.Pdsa;
             PrivoNiaModifyRegistry.CreateKeyRegister(
-                     RegystryKey,
+                     AppRegistryKey,
                      RegistryPath,
                      NorvaLorTypeOfRegistryBase.HKeyCurrentUser);
             PrivoNiaModifyRegistry.CreateRegisterEntry(
                                AgreementKey,
-                               agreement.ToString(),
+                               AgreementType.Pdsa.ToString(),
                                AppRegistryPath,
                                RegistryValueKind.String,
                                NorvaLorTypeOfRegistryBase.HKeyCurrentUser);
@@ -457,14 +456,14 @@ namespace PrivoNia.Config
             try
             {
             #pragma warning disable 618, 56092
-                XmlSerializer myredeserializer = new XmlSerializer(typeof(MetricConfigInfo));
+                XmlSerializer deserializer = new XmlSerializer(typeof(MetricConfigInfo));
                 // DTD processing is prohibited and no resolver is set. A document with a DTD is
                 // rejected and ends in the catch block, and no external resources are fetched.
                 var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
                 // The serializer is built for MetricConfigInfo, but XmlInclude lets it read a file
                 // written from a MetricConfig. The result is used only for its values, which are
                 // copied into this instance one by one.
-                MetricConfigInfo loadedObject = myredeserializer.Deserialize(XmlReader.Create(reader, settings)) as MetricConfigInfo;
+                MetricConfigInfo loadedObject = deserializer.Deserialize(XmlReader.Create(reader, settings)) as MetricConfigInfo;
             #pragma warning restore 618, 56092
                 // If the cast yields null, this dereference throws and the catch block treats the
                 // file as bad.
@@ -502,18 +501,18 @@ namespace PrivoNia.Config
                 using (var writer = new FileStream(path, FileMode.Create, FileAccess.Write))
                 {
                 #pragma warning disable 618, 56092
-                    XmlSerializer mySerializer = new XmlSerializer(typeof(MetricConfigInfo));
+                    XmlSerializer serializer = new XmlSerializer(typeof(MetricConfigInfo));
                     // Serializes this MetricConfig as the derived type allowed by XmlInclude. Only
                     // public read-write properties go into the file, so the read-only IsDebugMode is
                     // left out.
-                    mySerializer.Serialize(writer, this);
+                    serializer.Serialize(writer, this);
                 #pragma warning restore 618, 56092
                     writer.Close();
                 }
             }
             catch (Exception exception)
             {
-                semaphore = true;
+                loading = true;
                 // The failure is logged and rethrown as an IOException with the original as inner
                 // exception, so callers only need to handle IOException.
                 TraceLog.Logger.Error("The metrics configuration can not be initialized", exception);
