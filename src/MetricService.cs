@@ -411,12 +411,7 @@ namespace PrivoNia
             if (disposing)
             {
                 this.taskService.Stop("UploadMetricsTask");
-                if (metricWriter != null && metricWriter.MetricStream != null)
-                {
-                    this.metricWriter.MetricStream.Flush();
-                    this.metricWriter.MetricStream.Close();
-                    this.metricWriter.MetricStream = null;
-                }
+                this.CloseMetricWriter();
             }
         }
         /// <summary>
