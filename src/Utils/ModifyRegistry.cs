@@ -285,7 +285,8 @@ namespace PrivoNia.Utils
 
                         keySoft.Dispose();
 
-                        if (ReadRegisterEntry(entryName, keyPath, baseKey, RegistryView.Default) != null && ReadRegisterEntry(entryName, keyPath, baseKey, RegistryView.Default).Equals(entryValue))
+                        object written = ReadRegisterEntry(entryName, keyPath, baseKey, RegistryView.Default);
+                        if (written != null && written.Equals(entryValue))
                         {
                             returnValue = true;
                         }
